@@ -13,7 +13,6 @@ using Ionic.Zip;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using MaterialDesignThemes;
 using System.ComponentModel;
 
 namespace Launcher_SAMP
