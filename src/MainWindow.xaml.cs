@@ -15,7 +15,6 @@ namespace Launcher_SAMP
     public partial class MainWindow : Window
     {
         private DiscordRpcClient _discord = new DiscordRpcClient(Settings.DiscordAppID);
-        private string PathForInstallGame = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "gamefiles");
         public MainWindow()
         {
             InitializeComponent();
@@ -79,9 +78,11 @@ namespace Launcher_SAMP
         {
             try
             {
+                string PathForInstallGame = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "gamefiles");
+                string samp_exe = Path.Combine(PathForInstallGame, "samp.exe");
                 Registry.SetValue(@"HKEY_CURRENT_USER\Software\SAMP", "gta_sa_exe", Path.Combine(PathForInstallGame, "gta_sa.exe"));
-                Registry.SetValue(@"HKEY_CURRENT_USER\Software\SAMP", "samp_exe", Path.Combine(PathForInstallGame, "samp.exe"));
-                Process.Start(Path.Combine(PathForInstallGame, "samp.exe"), Settings.SAMP_IP + ":" + Settings.SAMP_PORT + " " + Settings.SAMP_PASSWORD);
+                Registry.SetValue(@"HKEY_CURRENT_USER\Software\SAMP", "samp_exe", samp_exe);
+                Process.Start(samp_exe, Settings.SAMP_IP + ":" + Settings.SAMP_PORT + " " + Settings.SAMP_PASSWORD);
             }
             catch (Exception ex)
             {
