@@ -50,7 +50,7 @@ namespace Launcher_SAMP
                 var response = await Http_Client.SendAsync(request);
                 response.EnsureSuccessStatusCode();
                 _update = JsonConvert.DeserializeObject<DataUpdate.Root>(await response.Content.ReadAsStringAsync());
-                CheckUpdate_Launcher();
+                await CheckUpdate_Launcher();
             }
             catch (Exception ex)
             {
@@ -60,7 +60,7 @@ namespace Launcher_SAMP
         //<------------------------------->
         //< CHECK UPDATE LAUNCHER VERSION >
         //<------------------------------->
-        private async void CheckUpdate_Launcher()
+        private async Task CheckUpdate_Launcher()
         {
             await Task.Delay(500);
             lbl_status.Content = "กำลังตรวจสอบเวอร์ชั่น Launcher...";
@@ -89,11 +89,16 @@ namespace Launcher_SAMP
             }
             else 
             {
-                CheckUpdate_Patch();
+                await CheckUpdate_Patch();
             }
         }
         private async void DownloadLauncherCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             lbl_status_progressvalue.Content = "";
             lbl_status.Content = "กำลังเปิดไฟล์อัพเดต...";
             await Task.Delay(2000);
@@ -112,7 +117,7 @@ namespace Launcher_SAMP
         //<---------------------------->
         //<    CHECK UPDATE PATCH     >
         //<---------------------------->
-        private async void CheckUpdate_Patch()
+        private async Task CheckUpdate_Patch()
         {
             await Task.Delay(500);
             lbl_status.Content = "กำลังตรวจสอบเวอร์ชั่นแพท...";
@@ -147,9 +152,21 @@ namespace Launcher_SAMP
                 this.Close();
             }
         }
-        private void DownloadPatchCompleted(object sender, AsyncCompletedEventArgs e)
+        private async void DownloadPatchCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            UnZipPatchUpdateAsync();
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+            try
+            {
+                await UnZipPatchUpdateAsync();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
         //<------------------------------->
         //<      UN ZIP UPDATE PATCH      >
@@ -223,6 +240,7 @@ namespace Launcher_SAMP
             catch (Exception ex)
             {
                 Dispatcher.Invoke(() => MessageBox.Show(ex.Message, this.Title, MessageBoxButton.OK, MessageBoxImage.Error));
+                throw;
             }
         }
         private void Zip_ExtractProgress(object sender, ExtractProgressEventArgs e)
@@ -235,6 +253,10 @@ namespace Launcher_SAMP
         }
         private async void ExtractFile_RunWorkerCompletedAsync(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                return;
+            }
             Registry.SetValue(@"HKEY_CURRENT_USER\Software\SAMP", "mainGameVersion", _update.VersionMainGameCurrent);
             System.IO.DirectoryInfo di = new DirectoryInfo(PathTempDownload);
             foreach (FileInfo file in di.GetFiles())
