@@ -247,7 +247,7 @@ namespace Launcher_SAMP
         {
             if (e.TotalBytesToTransfer > 0)
             {
-                long progressPercentage = (e.BytesTransferred * 2147483647) / e.TotalBytesToTransfer;
+                long progressPercentage = (e.BytesTransferred * int.MaxValue) / e.TotalBytesToTransfer;
                 this._worker.ReportProgress((int)progressPercentage);
             }
         }
