@@ -110,8 +110,7 @@ namespace Launcher_SAMP
         //<------------------------------->
         private void ProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            string progress_value = string.Format("{0} Mb / {1} Mb", (e.BytesReceived / 1024d / 1024d).ToString("0.00"), (e.TotalBytesToReceive / 1024d / 1024d).ToString("0.00"));
-            lbl_status_progressvalue.Content = progress_value;
+            lbl_status_progressvalue.Content = string.Format("{0} Mb / {1} Mb", (e.BytesReceived / 1024d / 1024d).ToString("0.00"), (e.TotalBytesToReceive / 1024d / 1024d).ToString("0.00"));
             pgb_status.Value = e.ProgressPercentage;
         }
         //<---------------------------->
@@ -217,8 +216,8 @@ namespace Launcher_SAMP
         private void _worker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             this.lbl_status_progressvalue.Content = (this.fileIndex.ToString() + "/" + this.fileAmount.ToString());
-            this.pgb_status.Maximum = (double)this.fileAmount;
-            this.pgb_status.Value = (double)this.fileIndex;
+            this.pgb_status.Maximum = this.fileAmount;
+            this.pgb_status.Value = this.fileIndex;
         }
         private void ExtractFile_DoWork(object sender, DoWorkEventArgs e)
         {
